@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 using Xunit;
 using Models = RENBEMEX.Zeus.Options.clsOptionCalculator.enumOtions;
 
@@ -11,6 +12,7 @@ namespace RENBEMEX.Zeus.Options.Tests
     public class clsOptionCalculatorTests
     {
         private const double dblQuarterDays = 0.25 * 365.0;
+        private const double dblHalfYearDays = 0.5 * 365.0;
 
         [Fact]
         public void BlackScholesPricesAndGreeksFollowBasicsPriceAndDividend()
@@ -119,6 +121,80 @@ namespace RENBEMEX.Zeus.Options.Tests
             Assert.Equal(objCalculator.OPRho, objCalculator.ORho);
             Assert.Equal(objCalculator.OImpliedVolPut, objCalculator.OImpliedVol);
             Assert.NotEqual(objCalculator.OImpliedVolCall, objCalculator.OImpliedVol);
+        }
+
+        [Fact]
+        public void BinomialTreeIsEuropeanOrAmerican()
+        {
+            clsOptionCalculator objCalculator = new clsOptionCalculator();
+            objCalculator.UpdateBasics(Models.BlackScholes, 100, 100, 0.08, dblHalfYearDays, 0.25);
+
+            objCalculator.UpdateBinomial(0, 500);
+            Assert.Equal(9.0376, objCalculator.OCallPrice, 4);
+            Assert.Equal(5.1166, objCalculator.OPutPrice, 4);
+            Assert.Equal(5.1201, objCalculator.OPutPrice, 2);
+
+            objCalculator.UpdateBinomial(1, 500);
+            Assert.Equal(9.0376, objCalculator.OCallPrice, 4);
+            Assert.Equal(5.5209, objCalculator.OPutPrice, 4);
+        }
+
+        [Theory]
+        [InlineData(Models.BaroneAdesiWhaley, 5.5238)]
+        [InlineData(Models.BjerksundStensland, 5.4231)]
+        public void AmericanApproximationsPriceTheEarlyExercisePremium(Models enModel, double dblPut)
+        {
+            clsOptionCalculator objCalculator = new clsOptionCalculator();
+            objCalculator.UpdateBasics(Models.BlackScholes, 100, 100, 0.08, dblHalfYearDays, 0.25);
+            objCalculator.PriceOptions(enModel);
+
+            // No dividend: early exercise of the call is never worth it.
+            Assert.Equal(9.0412, objCalculator.OCallPrice, 4);
+            Assert.Equal(dblPut, objCalculator.OPutPrice, 4);
+            Assert.True(objCalculator.OPutPrice > 5.1201);
+        }
+
+        [Fact]
+        public void RollGeskeWhaleyPricesTheCallWithACashDividend()
+        {
+            clsOptionCalculator objCalculator = new clsOptionCalculator();
+            objCalculator.UpdateBasics(80, 82, 0.06, 0.3333 * 365, 0.30);
+
+            objCalculator.UpdateDividend(Models.RollGeskeWhaley, 0, 4, dblQuarterDays);
+            Assert.Equal(4.3859, objCalculator.OCallPrice, 4);
+            Assert.Equal(0, objCalculator.OPutPrice);
+
+            objCalculator.UpdateDividend(0, 0, dblQuarterDays);
+            Assert.Equal(5.3475, objCalculator.OCallPrice, 4);
+        }
+
+        [Fact]
+        public void UpdateVolatilitySolvesAnAmericanModel()
+        {
+            clsOptionCalculator objCalculator = new clsOptionCalculator();
+            objCalculator.UpdateBasics(Models.BaroneAdesiWhaley, 100, 100, 0.08, dblHalfYearDays, 0.25);
+
+            objCalculator.UpdateVolatility(objCalculator.OCallPrice, objCalculator.OPutPrice);
+            Assert.Equal(0.25, objCalculator.OImpliedVolCall, 6);
+            Assert.Equal(0.25, objCalculator.OImpliedVolPut, 6);
+        }
+
+        [Fact]
+        public void AbortStopsABinomialSolveAndLeavesThePutVolatilityAtZero()
+        {
+            clsOptionCalculator objCalculator = new clsOptionCalculator();
+            objCalculator.UpdateBasics(Models.BlackScholes, 100, 100, 0.08, dblHalfYearDays, 0.25);
+            objCalculator.UpdateBinomial(1, 50);
+            objCalculator.UpdateVolatility(9.0, 5.5);
+            Assert.NotEqual(0, objCalculator.OImpliedVolPut);
+
+            objCalculator.BinSteps = 5000;
+            Thread objSolver = new Thread(() => objCalculator.UpdateVolatility(9.0, 5.5));
+            objSolver.Start();
+            while (!objSolver.Join(10))
+                objCalculator.Abort();
+            Assert.Equal(0, objCalculator.OImpliedVolCall);
+            Assert.Equal(0, objCalculator.OImpliedVolPut);
         }
 
         [Fact]

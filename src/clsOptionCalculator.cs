@@ -419,9 +419,7 @@ namespace RENBEMEX.Zeus.Options
             set
             {
                 this.intBinSteps = value;
-                // The event name "Steps" does not match the property name BinSteps, so a binding
-                // to BinSteps is not notified by this setter.
-                NotifyPropertyChanged("Steps");
+                NotifyPropertyChanged("BinSteps");
             }
         }
 
@@ -1225,9 +1223,11 @@ namespace RENBEMEX.Zeus.Options
 
         public clsOptionCalculator Clone()
         {
-            // The new calculator gets only a fresh COM object, and no inputs or outputs are copied
-            // from this one.
-            clsOptionCalculator clone = new clsOptionCalculator();
+            // The copy takes every input and output of this calculator, with a COM object of its
+            // own and none of this one's PropertyChanged subscribers.
+            clsOptionCalculator clone = (clsOptionCalculator)this.MemberwiseClone();
+            clone.objOptionsNET = new OptionsNET();
+            clone.PropertyChanged = null;
             
 
             return clone;

@@ -206,13 +206,35 @@ namespace RENBEMEX.Zeus.Options.Tests
 
             objCalculator.UpdateBasics(Models.BlackScholes, 60, 65, 0.08, dblQuarterDays, 0.30);
             objCalculator.UpdateVolatility(2, 5);
+            objCalculator.BinSteps = 100;
 
             Assert.Subset(new HashSet<string>(lstNames), new HashSet<string>
             {
+                "BinSteps",
                 "OCallPrice", "OPutPrice", "OCDelta", "OPDelta", "OCTheta", "OPTheta", "OCRho", "OPRho",
                 "OGamma", "OVega", "ODelta", "OTheta", "ORho", "OPrice",
                 "OImpliedVolCall", "OImpliedVolPut", "OImpliedVol"
             });
+        }
+
+        [Fact]
+        public void CloneCopiesTheStateAndLeavesTheOriginalAlone()
+        {
+            clsOptionCalculator objCalculator = new clsOptionCalculator();
+            objCalculator.UpdateBasics(Models.BlackScholes, 60, 65, 0.08, dblQuarterDays, 0.30);
+            int intOriginalEvents = 0;
+            objCalculator.PropertyChanged += (objSender, objArgs) => intOriginalEvents++;
+
+            clsOptionCalculator objClone = objCalculator.Clone();
+            Assert.Equal(objCalculator.OCallPrice, objClone.OCallPrice);
+            objClone.UpdatePrice(60, 65);
+            Assert.Equal(2.1334, objClone.OCallPrice, 4);
+
+            objClone.UpdatePrice(70, 65);
+            Assert.Equal(7.9003, objClone.OCallPrice, 4);
+            Assert.Equal(60, objCalculator.StockPrice);
+            Assert.Equal(2.1334, objCalculator.OCallPrice, 4);
+            Assert.Equal(0, intOriginalEvents);
         }
     }
 }

@@ -339,9 +339,10 @@ namespace RENBEMEX.Zeus.Options
             pdblPutPrice = BinTree(false, pdblStockPrice, pdblExercisePrice, pdblTimeToMaturity, pdblInterestRate, pdblInterestRate - pdblDividend, pdblVolatility, pintSteps, pintFlagEurAm, false, out pdblPutDelta, out dblPutGamma, out pdblPutTheta);
             if (pblnGammaSwitch)
                 pdblCallGamma = dblCallGamma;
+            ValueFunction fnCallValue = BinValue(true, pdblExercisePrice, pdblDividend, pintSteps, pintFlagEurAm, false);
             if (pblnVegaSwitch)
-                pdblCallVega = Vega(BinValue(true, pdblExercisePrice, pdblDividend, pintSteps, pintFlagEurAm, false), pdblStockPrice, pdblTimeToMaturity, pdblInterestRate, pdblVolatility);
-            pdblCallRho = Rho(BinValue(true, pdblExercisePrice, pdblDividend, pintSteps, pintFlagEurAm, false), pdblStockPrice, pdblTimeToMaturity, pdblInterestRate, pdblVolatility);
+                pdblCallVega = Vega(fnCallValue, pdblStockPrice, pdblTimeToMaturity, pdblInterestRate, pdblVolatility);
+            pdblCallRho = Rho(fnCallValue, pdblStockPrice, pdblTimeToMaturity, pdblInterestRate, pdblVolatility);
             pdblPutRho = Rho(BinValue(false, pdblExercisePrice, pdblDividend, pintSteps, pintFlagEurAm, false), pdblStockPrice, pdblTimeToMaturity, pdblInterestRate, pdblVolatility);
         }
 

@@ -1031,8 +1031,7 @@ namespace RENBEMEX.Zeus.Options
                 }
 
                 // Results are published only after every library call in the chosen case has
-                // returned. If any call throws, no output changes and the earlier values stay in
-                // place.
+                // returned. If any call throws, no output changes and the error reaches the caller.
                 this.OCallPrice = (dblOut_CallPrice);
                 this.OPutPrice = (dblOut_PutPrice);
                 this.OCDelta = (dblOut_CallDelta);
@@ -1070,6 +1069,7 @@ namespace RENBEMEX.Zeus.Options
             catch
             {
                 // Get_Greeks failed
+                throw;
             }
         }
 
@@ -1174,11 +1174,6 @@ namespace RENBEMEX.Zeus.Options
                         // 6/5/08 days to maturity
                         local_dblDividendTime = this.DividendTime / 365.0;
 
-                        // import call price in obtain the implied volatility:
-                        // 6/5/08 now days to mat in years
-                        this.CallPrice = this.objOptionsNET.RGWCallPrice(this.StockPrice, this.ExercisePrice, this.InterestRate,
-                            local_dblTimeToMaturity, this.Volatility, this.DividendAmount, local_dblDividendTime);
-
                         // IV for Calls:
                         dblIVCall = objOptionsNET.RGWImpliedVolatility(
                             this.StockPrice, this.ExercisePrice, this.InterestRate, local_dblTimeToMaturity,
@@ -1189,7 +1184,7 @@ namespace RENBEMEX.Zeus.Options
                 }
 
                 // Both values are published only when every solve in the case has returned. A
-                // thrown exception leaves the previous implied volatilities in place.
+                // thrown exception publishes them as zero.
                 this.OImpliedVolCall = (dblIVCall);
                 this.OImpliedVolPut = (dblIVPut);
 
@@ -1204,8 +1199,10 @@ namespace RENBEMEX.Zeus.Options
             }
             catch
             {
-                // IV failed
-                // not no display this as whatever called it doesnt care
+                // IV failed: no volatility is shown for these inputs
+                this.OImpliedVolCall = 0;
+                this.OImpliedVolPut = 0;
+                this.OImpliedVol = 0;
             }
         }
 
@@ -1235,11 +1232,12 @@ namespace RENBEMEX.Zeus.Options
 
         private void NotifyPropertyChanged(String info)
         {
-            if (PropertyChanged != null)
+            // The handler is read once, so a subscriber that detaches meanwhile cannot make the
+            // invoke throw.
+            PropertyChangedEventHandler objHandler = PropertyChanged;
+            if (objHandler != null)
             {
-                // The handler is read twice, so if the last subscriber detaches between the check
-                // and the invoke, the invoke can throw.
-                PropertyChanged(this, new PropertyChangedEventArgs(info));
+                objHandler(this, new PropertyChangedEventArgs(info));
             }
         }
     }

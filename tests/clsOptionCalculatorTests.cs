@@ -137,6 +137,9 @@ namespace RENBEMEX.Zeus.Options.Tests
             objCalculator.UpdateBinomial(1, 500);
             Assert.Equal(9.0376, objCalculator.OCallPrice, 4);
             Assert.Equal(5.5209, objCalculator.OPutPrice, 4);
+
+            // A tree the library cannot build reaches the caller instead of leaving the last prices.
+            Assert.ThrowsAny<System.Exception>(() => objCalculator.UpdateBinomial(1, -1));
         }
 
         [Theory]
@@ -166,6 +169,14 @@ namespace RENBEMEX.Zeus.Options.Tests
 
             objCalculator.UpdateDividend(0, 0, dblQuarterDays);
             Assert.Equal(5.3475, objCalculator.OCallPrice, 4);
+
+            // The market price stays as given and the solve finds the volatility that priced it.
+            objCalculator.UpdateBasics(80, 82, 0.06, 0.3333 * 365, 0.35);
+            double dblMarketCall = objCalculator.OCallPrice;
+            objCalculator.UpdateBasics(80, 82, 0.06, 0.3333 * 365, 0.30);
+            objCalculator.UpdateVolatility(dblMarketCall, 0);
+            Assert.Equal(dblMarketCall, objCalculator.CallPrice);
+            Assert.Equal(0.35, objCalculator.OImpliedVolCall, 6);
         }
 
         [Fact]

@@ -70,7 +70,7 @@ namespace RENBEMEX.Zeus.Options
         private double dblORho;
         private double dblOImpliedVol;
         private bool blnSetPut;
-        private bool blnBoolOne = true;
+        private bool blnGammaVegaSwitch = true;  // gamma and vega switch for the binomial library
 
         // Type of options
         public enum enumOtions
@@ -910,19 +910,18 @@ namespace RENBEMEX.Zeus.Options
                                 this.intModelType, this.ForeignRate, this.BinSteps, this.FlagEurAm,
                                 ref dblOut_CallPrice, ref dblOut_PutPrice,
                                 ref dblOut_CallDelta, ref dblOut_PutDelta, ref dblOut_CallTheta, ref dblOut_PutTheta, ref dblOut_CallGamma,
-                                this.blnBoolOne, ref dblOut_CallVega, this.blnBoolOne, ref dblOut_CallRho, ref dblOut_PutRho);
+                                this.blnGammaVegaSwitch, ref dblOut_CallVega, this.blnGammaVegaSwitch, ref dblOut_CallRho, ref dblOut_PutRho);
                         }
                         else
                         {
                             // This single call fills the call and put price, delta, theta and rho,
-                            // plus one shared gamma and vega, through ref outputs. The two
-                            // blnBoolOne flags are passed where the library takes its gamma and
-                            // vega switches.
+                            // plus one shared gamma and vega, through ref outputs.
+                            // blnGammaVegaSwitch is passed as both the gamma and the vega switch.
                             this.objOptionsNET.BinPriceGreeks(this.StockPrice, this.ExercisePrice, this.InterestRate,
                                 local_dblTimeToMaturity, this.Volatility, this.Dividend, this.intModelType, this.ForeignRate,
                                 this.BinSteps, this.FlagEurAm, ref dblOut_CallPrice, ref dblOut_PutPrice,
                                 ref dblOut_CallDelta, ref dblOut_PutDelta, ref dblOut_CallTheta, ref dblOut_PutTheta, ref dblOut_CallGamma,
-                                this.blnBoolOne, ref dblOut_CallVega, this.blnBoolOne, ref dblOut_CallRho, ref dblOut_PutRho);
+                                this.blnGammaVegaSwitch, ref dblOut_CallVega, this.blnGammaVegaSwitch, ref dblOut_CallRho, ref dblOut_PutRho);
                         }
                         break;
                     case ((int)enumOtions.Black76):

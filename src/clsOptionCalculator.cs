@@ -296,7 +296,8 @@ namespace RENBEMEX.Zeus.Options
         }
 
         /// <summary>
-        /// French 84 Parameter updating		/// </summary>
+        /// French 84 Parameter updating
+        /// </summary>
         public void UpdateFrench84(double pdblCalDaysMaturity,
             double pdblCalDaysYear,
             double pdblTradingDaysMaturity,

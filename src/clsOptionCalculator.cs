@@ -858,7 +858,7 @@ namespace RENBEMEX.Zeus.Options
                 this.intOptions = (int)enOptions;
                 double dblOut_CallPrice = 0, dblOut_PutPrice = 0;
                 double dblOut_CallDelta = 0, dblOut_CallTheta = 0, dblOut_CallGamma = 0, dblOut_CallVega = 0, dblOut_CallRho = 0;
-                double dblOut_PutDelta = 0, dblOut_PutTheta = 0, dblOut_PutGamma = 0, dblOut_PutVega = 0, dblOut_PutRho = 0;
+                double dblOut_PutDelta = 0, dblOut_PutTheta = 0, dblOut_PutRho = 0;
                 //6/5/08 now in years, local
                 double local_dblTimeToMaturity, local_dblDividendTime;
 
